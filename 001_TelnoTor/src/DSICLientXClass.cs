@@ -67,5 +67,7 @@ namespace TelnoTor
         public virtual extern string ProcessCanadianTransaction(
             [MarshalAs(UnmanagedType.BStr)] string XMLCommand, short ProcessControl,
             [MarshalAs(UnmanagedType.BStr)] string ClientServerPassword, [MarshalAs(UnmanagedType.BStr)] string UserTraceData);
+
+        public virtual extern event _DDSICLientXEvents_EventResponseEventHandler EventResponse;
     }
 }

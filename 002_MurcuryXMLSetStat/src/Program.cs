@@ -24,7 +24,9 @@ namespace MurcuryXMLSetStat
             string PurchaseCount = "0";
             string PurchaseAmount = "0.00";
             string CreditReturnCount = "0";
+            string CreditReturnAmount = "0.00";
             string DebitReturnCount = "0";
+            string DebitReturnCountText = "0";
             string DebitReturnAmount = "0.00";
             string DebitPurchaseAmount = "0.00";
             string XMLFile = "c:\\pos\\BatchClose.xml";
@@ -141,7 +143,7 @@ namespace MurcuryXMLSetStat
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    String CreditReturnAmount = XTextReader.Value;
+                                    CreditReturnAmount = XTextReader.Value;
                                 }
                                 break;
                             case "DebitPurchaseCount":
@@ -162,7 +164,7 @@ namespace MurcuryXMLSetStat
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    String DebitReturnCountText = XTextReader.Value;
+                                    DebitReturnCountText = XTextReader.Value;
                                 }
                                 break;
                             case "DebitReturnAmount":
@@ -188,8 +190,8 @@ namespace MurcuryXMLSetStat
             // "00000-5.00".
             Log.Append(BatchNbr.PadLeft(6, '0') + ' ' + BatchItemCount.PadLeft(8, '0') + ' ' + BatchNetTotal.PadLeft(10, '0') + ' ' +
                 PurchaseCount.PadLeft(8, '0') + ' ' + PurchaseAmount.PadLeft(10, '0') + ' ' + CreditReturnCount.PadLeft(8, '0') + ' ' +
-                DebitPurchaseAmount.PadLeft(10, '0') + ' ' + DebitReturnCount.PadLeft(8, '0') + ' ' + DebitReturnAmount.PadLeft(10, '0') + ' ' +
-                CreditReturnCount.PadLeft(8, '0') + ' ' + DebitPurchaseAmount.PadLeft(10, '0') + ' ' +
+                CreditReturnAmount.PadLeft(10, '0') + ' ' + DebitReturnCount.PadLeft(8, '0') + ' ' + DebitReturnAmount.PadLeft(10, '0') + ' ' +
+                DebitReturnCountText.PadLeft(8, '0') + ' ' + DebitPurchaseAmount.PadLeft(10, '0') + ' ' +
                 DSIXReturnCode.ToString() + ' ' + CmdStatus.ToString() + ' ' + TextResponse.ToString());
             // The four strings are written as separate lines after the timestamp line, in this
             // order.
