@@ -21,14 +21,14 @@ namespace MurcuryXMLSetStat
             string BatchNbr = "0";
             string BatchItemCount = "0";
             string BatchNetTotal = "0.00";
-            string PurchaseCount = "0";
-            string PurchaseAmount = "0.00";
+            string CreditPurchaseCount = "0";
+            string CreditPurchaseAmount = "0.00";
             string CreditReturnCount = "0";
             string CreditReturnAmount = "0.00";
+            string DebitPurchaseCount = "0";
             string DebitReturnCount = "0";
-            string DebitReturnCountText = "0";
-            string DebitReturnAmount = "0.00";
             string DebitPurchaseAmount = "0.00";
+            string DebitReturnAmount = "0.00";
             string XMLFile = "c:\\pos\\BatchClose.xml";
 
             // A missing reply file returns 0 and writes no result file. A completed run returns 1,
@@ -122,14 +122,14 @@ namespace MurcuryXMLSetStat
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    PurchaseCount = XTextReader.Value;
+                                    CreditPurchaseCount = XTextReader.Value;
                                 }
                                 break;
                             case "CreditPurchaseAmount":
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    PurchaseAmount = XTextReader.Value;
+                                    CreditPurchaseAmount = XTextReader.Value;
                                 }
                                 break;
                             case "CreditReturnCount":
@@ -150,28 +150,28 @@ namespace MurcuryXMLSetStat
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    DebitReturnCount = XTextReader.Value;
+                                    DebitPurchaseCount = XTextReader.Value;
                                 }
                                 break;
                             case "DebitPurchaseAmount":
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    DebitReturnAmount = XTextReader.Value;
+                                    DebitPurchaseAmount = XTextReader.Value;
                                 }
                                 break;
                             case "DebitReturnCount":
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    DebitReturnCountText = XTextReader.Value;
+                                    DebitReturnCount = XTextReader.Value;
                                 }
                                 break;
                             case "DebitReturnAmount":
                                 XTextReader.Read();
                                 if (XTextReader.NodeType == XmlNodeType.Text)
                                 {
-                                    DebitPurchaseAmount = XTextReader.Value;
+                                    DebitReturnAmount = XTextReader.Value;
                                 }
                                 break;
                         }
@@ -189,9 +189,9 @@ namespace MurcuryXMLSetStat
             // of the line. A leading minus sign ends up behind the zeros, so "-5.00" becomes
             // "00000-5.00".
             Log.Append(BatchNbr.PadLeft(6, '0') + ' ' + BatchItemCount.PadLeft(8, '0') + ' ' + BatchNetTotal.PadLeft(10, '0') + ' ' +
-                PurchaseCount.PadLeft(8, '0') + ' ' + PurchaseAmount.PadLeft(10, '0') + ' ' + CreditReturnCount.PadLeft(8, '0') + ' ' +
-                CreditReturnAmount.PadLeft(10, '0') + ' ' + DebitReturnCount.PadLeft(8, '0') + ' ' + DebitReturnAmount.PadLeft(10, '0') + ' ' +
-                DebitReturnCountText.PadLeft(8, '0') + ' ' + DebitPurchaseAmount.PadLeft(10, '0') + ' ' +
+                CreditPurchaseCount.PadLeft(8, '0') + ' ' + CreditPurchaseAmount.PadLeft(10, '0') + ' ' + CreditReturnCount.PadLeft(8, '0') + ' ' +
+                CreditReturnAmount.PadLeft(10, '0') + ' ' + DebitPurchaseCount.PadLeft(8, '0') + ' ' + DebitPurchaseAmount.PadLeft(10, '0') + ' ' +
+                DebitReturnCount.PadLeft(8, '0') + ' ' + DebitReturnAmount.PadLeft(10, '0') + ' ' +
                 DSIXReturnCode.ToString() + ' ' + CmdStatus.ToString() + ' ' + TextResponse.ToString());
             // The four strings are written as separate lines after the timestamp line, in this
             // order.
