@@ -192,7 +192,7 @@ namespace MurcuryXMLSetStat
                 CreditPurchaseCount.PadLeft(8, '0') + ' ' + CreditPurchaseAmount.PadLeft(10, '0') + ' ' + CreditReturnCount.PadLeft(8, '0') + ' ' +
                 CreditReturnAmount.PadLeft(10, '0') + ' ' + DebitPurchaseCount.PadLeft(8, '0') + ' ' + DebitPurchaseAmount.PadLeft(10, '0') + ' ' +
                 DebitReturnCount.PadLeft(8, '0') + ' ' + DebitReturnAmount.PadLeft(10, '0') + ' ' +
-                DSIXReturnCode.ToString() + ' ' + CmdStatus.ToString() + ' ' + TextResponse.ToString());
+                DSIXReturnCode + ' ' + CmdStatus + ' ' + TextResponse);
             // The four strings are written as separate lines after the timestamp line, in this
             // order.
             ResultFile.Append("Status:[" + CmdStatus + "] Response:[" + TextResponse + "] Code:[" + DSIXReturnCode + "]",
