@@ -219,10 +219,10 @@ namespace MurcuryXMLSetStat
             // This check must run before File.AppendText, because AppendText creates the file.
             // Checking afterwards would always find the file and the header would never be
             // written.
-            bool Title_not_written = File.Exists(OutFile); // Flag for title
+            bool TitleWritten = File.Exists(OutFile); // Flag for title
             using (StreamWriter w = File.AppendText(OutFile))
             {
-                if (!Title_not_written)
+                if (!TitleWritten)
                     w.WriteLine("Date     Time       Batch  Transact NetAmount  CPCnt    CPAmount   CRCnt    CRAmount   DPCnt    DPAmount   DRCnt    DRAmount   Code   Status");
                 // The date is built as year, month and day with no separators. Month and day are
                 // padded to two digits, so month 3 and day 7 give "03" and "07". DateTime.Now is
@@ -252,8 +252,8 @@ namespace MurcuryXMLSetStat
             // Deleting first makes the following AppendText start from an empty file. The file
             // therefore always holds five lines: timestamp, status, net total, batch number and
             // item count.
-            bool Title_not_written = File.Exists(OutFile);
-            if (Title_not_written == true)
+            bool ResultExists = File.Exists(OutFile);
+            if (ResultExists)
             {
                 File.Delete(OutFile);
             }
