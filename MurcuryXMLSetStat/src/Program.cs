@@ -246,7 +246,7 @@ namespace MurcuryXMLSetStat
         public MercuryResult()
         {
         }
-        public void Append(string s1, String s2, String s3, String s4)
+        public void Append(string status, String netTotal, String batchNbr, String itemCount)
         {
             string OutFile = "c:\\POS\\MercuryResult.dat";
             // Deleting first makes the following AppendText start from an empty file. The file
@@ -266,10 +266,10 @@ namespace MurcuryXMLSetStat
                 string date = DateTime.Now.ToShortDateString();
                 string time = DateTime.Now.ToShortTimeString();
                 w.WriteLine(date + " " + time);
-                w.WriteLine(s1);
-                w.WriteLine(s2);
-                w.WriteLine(s3);
-                w.WriteLine(s4);
+                w.WriteLine(status);
+                w.WriteLine(netTotal);
+                w.WriteLine(batchNbr);
+                w.WriteLine(itemCount);
             }
         }
     }
