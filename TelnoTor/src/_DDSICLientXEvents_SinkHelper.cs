@@ -23,12 +23,11 @@ namespace TelnoTor
         /// </summary>
         public _DDSICLientXEvents_EventResponseEventHandler m_EventResponseDelegate;
 
-        public void EventResponse(string a)
+        public void EventResponse(string RStream)
         {
             if (m_EventResponseDelegate != null)
             {
-                m_EventResponseDelegate(a);
-                return;
+                m_EventResponseDelegate(RStream);
             }
         }
 
