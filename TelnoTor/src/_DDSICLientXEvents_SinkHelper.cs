@@ -47,14 +47,12 @@ namespace TelnoTor
 
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp = null;
             Guid g;
 
             // The interface ID passed to FindConnectionPoint must match the component's outgoing
             // event interface, or no connection point is found.
-            g = new Guid(new byte[] { 180, 179, 30, 224, 21, 246, 213, 17, 158, 197, 0, 3, 179, 0, 143, 36 });
-            m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tmp;
+            g = typeof(_DDSICLientXEvents).GUID;
+            m_ConnectionPointContainer.FindConnectionPoint(ref g, out m_ConnectionPoint);
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
